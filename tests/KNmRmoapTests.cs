@@ -36,7 +36,7 @@ namespace KNmRmoapBD.Tests
     {
       KNmRmoap cliente = servidor.Cliente();
       int errores, registros;
-      object dueno = null, parametros = new object[] { 1 };
+      object dueno = null, parametros = DBNull.Value;
       Assert.Equal(DBNull.Value, cliente.AS_ApplyUpdates("clientes", "uno\ndos\ntres", 0, out errores, ref dueno));
       Assert.Equal(0, errores);
       Assert.Contains("clientes", ((string)cliente.AS_GetProviderNames()).Split(','));
