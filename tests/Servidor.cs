@@ -4,6 +4,10 @@ using System.Net;
 using System.Net.Sockets;
 using System.ServiceModel;
 using KNmRmoapBD;
+using Xunit;
+
+// Mono's configuration reading, which every new ServiceHost and channel does, is not safe across threads.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace KNmRmoapBD.Tests
 {
