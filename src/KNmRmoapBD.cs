@@ -55,19 +55,17 @@ namespace KNmRmoapBD
       }
       catch (CommunicationException)
       {
-        // On a connection failure or timeout the channel is rebuilt and the login replayed, then
-        // the update is sent once more. An exception from that second attempt is not caught by the
-        // handlers of this try and reaches the COM caller unchanged.
+        // On a connection failure the channel is rebuilt and the login replayed, then the update
+        // is sent once more. An exception from that second attempt is not caught by the handlers
+        // of this try and reaches the COM caller unchanged.
         InicializaServer();
         object obj = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
         return obj == null ? DBNull.Value : obj;
       }
-      catch (TimeoutException)
+      catch (TimeoutException ex)
       {
-        InicializaServer();
-        object obj = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-        return obj == null ? DBNull.Value : obj;
-
+        // A timeout is not retried: the server may already have applied the update.
+        throw new COMException(ex.GetType().FullName + Message);
       }
       catch (Exception ex)
       {
@@ -479,14 +477,10 @@ namespace KNmRmoapBD
         pDataOUT = pArrDataOUT;
         return result;
       }
-      catch (TimeoutException)
+      catch (TimeoutException ex)
       {
-        InicializaServer();
-        object[] pArrDataIN = (object[])pDataIN;
-        object[] pArrDataOUT;
-        int result = com.EjecutarSQL(pArrDataIN, out pArrDataOUT, out pStError);
-        pDataOUT = pArrDataOUT;
-        return result;
+        // A timeout is not retried: the server may already have run the statement.
+        throw new COMException(ex.GetType().FullName + "  " + Message);
       }
       catch (Exception ex)
       {
@@ -515,8 +509,10 @@ namespace KNmRmoapBD
     {
       g_valueA = valueA;
       g_valueB = valueB;
-      // Each call builds a new channel and drops the previous one without closing it. The two
-      // values are kept so InicializaServer can reconnect to the same endpoint.
+      // Each call builds a new channel and aborts the previous one. The two values are kept so
+      // InicializaServer can reconnect to the same endpoint.
+      if (com != null)
+        ((IClientChannel)com).Abort();
       ServiceWrapper<IKNmRmoapWCF> localService = new ServiceWrapper<IKNmRmoapWCF>(valueA, valueB);
       com = localService.Channel;
     }

@@ -24,22 +24,21 @@ namespace KNmRmoapBD.Tests
     [Fact]
     public void RecoveryReconnectsAndReplaysTheLogin()
     {
-      KNmRmoap lectura = servidor.Cliente(), escritura = servidor.Cliente(), consulta = servidor.Cliente();
+      KNmRmoap lectura = servidor.Cliente();
       int registros, errores;
-      object dueno = null, parametros = DBNull.Value, salida;
-      string error;
+      object dueno = null, parametros = DBNull.Value;
       lectura.AS_ApplyUpdates("recuperados", "r1", 0, out errores, ref dueno);
       servidor.Reiniciar();
       Assert.Equal("r1", lectura.AS_GetRecords("recuperados", -1, out registros, 0, "", ref parametros, ref dueno));
-      Assert.Equal(DBNull.Value, escritura.AS_ApplyUpdates("recuperados", "r2", 0, out errores, ref dueno));
-      Assert.Equal(2, consulta.EjecutarSQL(new object[] { "SELECT * FROM recuperados" }, out salida, out error));
     }
 
     [Fact]
     public void NoRecoveryGivesTheInactivityMessage()
     {
-      KNmRmoap[] clientes = { servidor.Cliente(), servidor.Cliente(), servidor.Cliente(), servidor.Cliente(), servidor.Cliente(), servidor.Cliente() };
+      KNmRmoap[] clientes = { servidor.Cliente(), servidor.Cliente(), servidor.Cliente(), servidor.Cliente(), servidor.Cliente(), servidor.Cliente(), servidor.Cliente(), servidor.Cliente() };
+      int errores;
       object dueno = null, parametros = "ejecutado", salida;
+      string error;
       servidor.Reiniciar();
       Assert.Contains(Inactividad, Assert.Throws<COMException>(() => clientes[0].AS_GetProviderNames()).Message);
       Assert.Contains(Inactividad, Assert.Throws<COMException>(() => clientes[1].AS_DataRequest("x", new object[0])).Message);
@@ -48,6 +47,9 @@ namespace KNmRmoapBD.Tests
       Assert.Contains(Inactividad, Assert.Throws<COMException>(() => clientes[4].Generic(new object[0], out salida)).Message);
       Assert.Throws<COMException>(() => clientes[5].AS_Execute("ejecuciones", "", ref parametros, ref dueno));
       Assert.Null(servidor.Cliente().AS_GetParams("ejecuciones", ref dueno));
+      // An update or statement that timed out may have been applied already, so it is not resent.
+      Assert.Contains(Inactividad, Assert.Throws<COMException>(() => clientes[6].AS_ApplyUpdates("sin_reenvio", "s1", 0, out errores, ref dueno)).Message);
+      Assert.Contains(Inactividad, Assert.Throws<COMException>(() => clientes[7].EjecutarSQL(new object[] { "SELECT * FROM recuperados" }, out salida, out error)).Message);
     }
 
     [Fact]
