@@ -10,7 +10,7 @@ namespace KNmRmoapBD
   [ComVisible(true)]
   public interface IAppServerBridge
   {
-    void Set_Appserver(string valueA, string valueB);
+    void Set_Appserver(string pStServidor, string pStPuerto);
 
     int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
     
@@ -32,8 +32,8 @@ namespace KNmRmoapBD
     private object g_data_in;
     private object g_data_out;
     private string g_Txterror;
-    private string g_valueA;
-    private string g_valueB;
+    private string g_Servidor;
+    private string g_Puerto;
     /// <summary>
     /// Spanish user-facing text saying the inactivity time was exceeded and the user must log in
     /// again. It is shown in place of the transport error text when a call is not retried.
@@ -497,7 +497,7 @@ namespace KNmRmoapBD
       // Reconnects using the endpoint values saved by the last Set_Appserver call, then replays
       // the last ProgramLogin input. If no login has happened yet, g_data_in is null and the
       // replayed login goes to the server with a null array.
-      Set_Appserver(g_valueA, g_valueB);
+      Set_Appserver(g_Servidor, g_Puerto);
       // A login result of 1 is treated as failure here, and the server's error text becomes the
       // COM exception message. Any other result lets the caller retry its original operation on
       // the new channel.
@@ -505,15 +505,15 @@ namespace KNmRmoapBD
         throw new COMException(g_Txterror);
     }
 
-    public void Set_Appserver(string valueA, string valueB)
+    public void Set_Appserver(string pStServidor, string pStPuerto)
     {
-      g_valueA = valueA;
-      g_valueB = valueB;
+      g_Servidor = pStServidor;
+      g_Puerto = pStPuerto;
       // Each call builds a new channel and aborts the previous one. The two values are kept so
       // InicializaServer can reconnect to the same endpoint.
       if (com != null)
         ((IClientChannel)com).Abort();
-      ServiceWrapper<IKNmRmoapWCF> localService = new ServiceWrapper<IKNmRmoapWCF>(valueA, valueB);
+      ServiceWrapper<IKNmRmoapWCF> localService = new ServiceWrapper<IKNmRmoapWCF>(pStServidor, pStPuerto);
       com = localService.Channel;
     }
 
