@@ -38,7 +38,7 @@ namespace KNmRmoapBD
     /// Spanish user-facing text saying the inactivity time was exceeded and the user must log in
     /// again. It is shown in place of the transport error text when a call is not retried.
     /// </summary>
-    private string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
+    private string MensajeInactividad = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
         
     public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
     {
@@ -65,7 +65,7 @@ namespace KNmRmoapBD
       catch (TimeoutException ex)
       {
         // A timeout is not retried: the server may already have applied the update.
-        throw new COMException(ex.GetType().FullName + Message);
+        throw new COMException(ex.GetType().FullName + MensajeInactividad);
       }
       catch (Exception ex)
       {
@@ -82,12 +82,12 @@ namespace KNmRmoapBD
       // The service contract takes object[], so a single value, including the empty string
       // substituted for DBNull, is wrapped in a one-element array. An array passed by the client
       // is forwarded as it is.
-      object[] objArray = !(Params is object[]) || Params is DBNull ? new object[1] { Params } : (object[])Params;
+      object[] pArrParams = !(Params is object[]) || Params is DBNull ? new object[1] { Params } : (object[])Params;
       try
       {
-        var obj = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref objArray, ref OwnerData);
+        var obj = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref pArrParams, ref OwnerData);
         // On success the client always gets an empty string back in Params, whatever the service
-        // wrote into objArray.
+        // wrote into pArrParams.
         Params = (object)"";
         return obj;
       }
@@ -98,14 +98,14 @@ namespace KNmRmoapBD
       catch (CommunicationException)
       {
         InicializaServer();
-        var obj = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref objArray, ref OwnerData);
+        var obj = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref pArrParams, ref OwnerData);
         Params = (object)"";
         return obj;
       }
       catch (TimeoutException)
       {
         InicializaServer();
-        var obj = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref objArray, ref OwnerData);
+        var obj = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref pArrParams, ref OwnerData);
         Params = (object)"";
         return obj;
       }
@@ -117,20 +117,20 @@ namespace KNmRmoapBD
 
     public object AS_DataRequest(string ProviderName, object Data)
     {
-      object[] Data1;
+      object[] pArrData;
       if (!(Data is DBNull))
       {
-        Data1 = (object[])Data;
+        pArrData = (object[])Data;
       }
       else
       {
         // DBNull is replaced by a one-element array holding an empty string. Any other value must
         // already be an object[], or the cast throws InvalidCastException outside the try block.
-        Data1 = new object[1]; Data1[0] = "";
+        pArrData = new object[1]; pArrData[0] = "";
       }
       try
       {
-        return com.AS_DataRequest(ProviderName, Data1);
+        return com.AS_DataRequest(ProviderName, pArrData);
       }
       catch (FaultException ex)
       {
@@ -139,13 +139,13 @@ namespace KNmRmoapBD
       catch (CommunicationException)
       {
         InicializaServer();
-        return com.AS_DataRequest(ProviderName, Data1);
+        return com.AS_DataRequest(ProviderName, pArrData);
       }
       catch (TimeoutException ex)
       {
         // Unlike a connection failure, a timeout here is not retried. The caller receives the
         // inactivity message and must log in again.
-        throw new COMException(ex.GetType().FullName + Message);
+        throw new COMException(ex.GetType().FullName + MensajeInactividad);
       }
       catch (Exception ex)
       {
@@ -170,7 +170,7 @@ namespace KNmRmoapBD
       }
       catch (TimeoutException ex)
       {
-        throw new COMException(ex.GetType().FullName + Message);
+        throw new COMException(ex.GetType().FullName + MensajeInactividad);
       }
       catch (Exception ex)
       {
@@ -195,7 +195,7 @@ namespace KNmRmoapBD
       }
       catch (TimeoutException ex)
       {
-        throw new COMException(ex.GetType().FullName + Message);
+        throw new COMException(ex.GetType().FullName + MensajeInactividad);
       }
       catch (Exception ex)
       {
@@ -220,7 +220,7 @@ namespace KNmRmoapBD
       }
       catch (TimeoutException ex)
       {
-        throw new COMException(ex.GetType().FullName + Message);
+        throw new COMException(ex.GetType().FullName + MensajeInactividad);
       }
       catch (Exception ex)
       {
@@ -246,7 +246,7 @@ namespace KNmRmoapBD
       }
       catch (TimeoutException ex)
       {
-        throw new COMException(ex.GetType().FullName + Message);
+        throw new COMException(ex.GetType().FullName + MensajeInactividad);
       }
       catch (Exception ex)
       {
@@ -312,11 +312,11 @@ namespace KNmRmoapBD
       {
         // Generic does not reconnect. Both connection failures and timeouts surface as the
         // inactivity message.
-        throw new COMException(ex.GetType().FullName +  Message);
+        throw new COMException(ex.GetType().FullName + MensajeInactividad);
       }
       catch (TimeoutException ex)
       {
-        throw new COMException(ex.GetType().FullName +  Message);
+        throw new COMException(ex.GetType().FullName + MensajeInactividad);
       }
       catch (Exception ex)
       {
@@ -336,11 +336,11 @@ namespace KNmRmoapBD
       }
       catch (CommunicationException ex)
       {
-        throw new COMException(ex.GetType().FullName + "  " + Message);
+        throw new COMException(ex.GetType().FullName + "  " + MensajeInactividad);
       }
       catch (TimeoutException ex)
       {
-        throw new COMException(ex.GetType().FullName + "  " + Message);
+        throw new COMException(ex.GetType().FullName + "  " + MensajeInactividad);
       }
       catch (Exception ex)
       {
@@ -360,11 +360,11 @@ namespace KNmRmoapBD
       }
       catch (CommunicationException ex)
       {
-        throw new COMException(ex.GetType().FullName + "  " + Message);
+        throw new COMException(ex.GetType().FullName + "  " + MensajeInactividad);
       }
       catch (TimeoutException ex)
       {
-        throw new COMException(ex.GetType().FullName + "  " + Message);
+        throw new COMException(ex.GetType().FullName + "  " + MensajeInactividad);
       }
       catch (Exception ex)
       {
@@ -389,11 +389,11 @@ namespace KNmRmoapBD
       }
       catch (CommunicationException ex)
       {
-        throw new COMException(ex.GetType().FullName + "  " + Message);
+        throw new COMException(ex.GetType().FullName + "  " + MensajeInactividad);
       }
       catch (TimeoutException ex)
       {
-        throw new COMException(ex.GetType().FullName + "  " + Message);
+        throw new COMException(ex.GetType().FullName + "  " + MensajeInactividad);
       }
       catch (Exception ex)
       {
@@ -415,11 +415,11 @@ namespace KNmRmoapBD
       }
       catch (CommunicationException ex)
       {
-        throw new COMException(ex.GetType().FullName + "  " + Message);
+        throw new COMException(ex.GetType().FullName + "  " + MensajeInactividad);
       }
       catch (TimeoutException ex)
       {
-        throw new COMException(ex.GetType().FullName + "  " + Message);
+        throw new COMException(ex.GetType().FullName + "  " + MensajeInactividad);
       }
       catch (Exception ex)
       {
@@ -440,11 +440,11 @@ namespace KNmRmoapBD
       }
       catch (CommunicationException ex)
       {
-        throw new COMException(ex.GetType().FullName + "  " + Message);
+        throw new COMException(ex.GetType().FullName + "  " + MensajeInactividad);
       }
       catch (TimeoutException ex)
       {
-        throw new COMException(ex.GetType().FullName + "  " + Message);
+        throw new COMException(ex.GetType().FullName + "  " + MensajeInactividad);
       }
       catch (Exception ex)
       {
@@ -480,7 +480,7 @@ namespace KNmRmoapBD
       catch (TimeoutException ex)
       {
         // A timeout is not retried: the server may already have run the statement.
-        throw new COMException(ex.GetType().FullName + "  " + Message);
+        throw new COMException(ex.GetType().FullName + "  " + MensajeInactividad);
       }
       catch (Exception ex)
       {
