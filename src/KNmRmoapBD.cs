@@ -78,7 +78,7 @@ namespace KNmRmoapBD
       if (CommandText == null)
         CommandText = "";
       if (Params is DBNull)
-        Params = (object)"";
+        Params = "";
       // The service contract takes object[], so a single value, including the empty string
       // substituted for DBNull, is wrapped in a one-element array. An array passed by the client
       // is forwarded as it is.
@@ -88,7 +88,7 @@ namespace KNmRmoapBD
         var obj = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref pArrParams, ref OwnerData);
         // On success the client always gets an empty string back in Params, whatever the service
         // wrote into pArrParams.
-        Params = (object)"";
+        Params = "";
         return obj;
       }
       catch (FaultException ex)
@@ -99,14 +99,14 @@ namespace KNmRmoapBD
       {
         InicializaServer();
         var obj = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref pArrParams, ref OwnerData);
-        Params = (object)"";
+        Params = "";
         return obj;
       }
       catch (TimeoutException)
       {
         InicializaServer();
         var obj = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref pArrParams, ref OwnerData);
-        Params = (object)"";
+        Params = "";
         return obj;
       }
       catch (Exception ex)
@@ -376,12 +376,10 @@ namespace KNmRmoapBD
     {
       try
       {
-        {
-          object[] pArrDataIN = (object[])pArrPrograma;
-          object[] pArrDataOUT;
-          com.BuscarPathProgramaArreglo(pArrDataIN, pStParams, pStTipUsua, pStCodUsua, out pArrDataOUT);
-          pDataOUT = pArrDataOUT;
-        }
+        object[] pArrDataIN = (object[])pArrPrograma;
+        object[] pArrDataOUT;
+        com.BuscarPathProgramaArreglo(pArrDataIN, pStParams, pStTipUsua, pStCodUsua, out pArrDataOUT);
+        pDataOUT = pArrDataOUT;
       }
       catch (FaultException ex)
       {
@@ -406,8 +404,7 @@ namespace KNmRmoapBD
       try
       {
         object[] pArrDataIN = (object[])pDataIN;
-        int result = com.GenerarRMT(pArrDataIN);
-        return result;
+        return com.GenerarRMT(pArrDataIN);
       }
       catch (FaultException ex)
       {
@@ -513,8 +510,7 @@ namespace KNmRmoapBD
       // InicializaServer can reconnect to the same endpoint.
       if (com != null)
         ((IClientChannel)com).Abort();
-      ServiceWrapper<IKNmRmoapWCF> localService = new ServiceWrapper<IKNmRmoapWCF>(pStServidor, pStPuerto);
-      com = localService.Channel;
+      com = new ServiceWrapper<IKNmRmoapWCF>(pStServidor, pStPuerto).Channel;
     }
 
     private void OnChannelFaulted(object sender, EventArgs e)
